@@ -1,0 +1,26 @@
+using System;
+using System.IO;
+
+namespace Hydro.CommonBase
+{
+    public static class FileCopy
+    {
+        /// <summary>
+        /// Returns silently when the source is missing, and any copy failure is swallowed, so
+        /// callers cannot tell whether the copy happened.
+        /// </summary>
+        public static void Copy(string source, string destination, bool isOverWrite = true)
+        {
+            if (!File.Exists(source)) return;
+            var theSourceFileInfo = new FileInfo(source);
+            //去除只读属性
+            if (theSourceFileInfo.IsReadOnly) theSourceFileInfo.IsReadOnly = false;
+
+            // The returned directory name is discarded; no directory is created, so a missing
+            // target folder makes the copy fail quietly.
+            Path.GetDirectoryName(destination);
+            try { File.Copy(source, destination, isOverWrite); }
+            catch (Exception) { }
+        }
+    }
+}
