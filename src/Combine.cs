@@ -26,9 +26,9 @@ namespace Hydro.CommonBase
  
         static void Get_combine_inc(int totalNum, int selectNum, int[] cs, int k)
         {
-            // Position k may rise only while it stays below totalNum-1; later positions are then
-            // reset to consecutive values just after it.
-            if (cs[k] < totalNum - 1)
+            // Position k may rise only while it stays below totalNum-selectNum+k, leaving room for
+            // the positions after it; those are then reset to consecutive values just after it.
+            if (cs[k] < totalNum - selectNum + k)
             {
                 cs[k]++;
                 for (int i = k + 1; i < selectNum; i++)

@@ -7,7 +7,6 @@ using System.Linq;
 using System.Linq.Expressions;
 using Dapper;
 using AForge.Genetic;
-using Hydro.CommonBase.Config;
 using Hydro.CommonBase.Properties;
 using MathNet.Numerics.Interpolation;
 using MathNet.Numerics.LinearAlgebra;
@@ -98,6 +97,15 @@ namespace Hydro.CommonBase
         /// </summary>
         public bool isValid { get { return this.Min <= this.Max; } }
     }
+
+    /// <summary>
+    /// 求解完成、出错和进度报告的回调
+    /// </summary>
+    public delegate void FinishEvent(object sender);
+    /// <summary>
+    /// 设置求解变量的回调
+    /// </summary>
+    public delegate void SetEvent(object sender);
 
     public class GeneticParams
     {
@@ -603,6 +611,14 @@ namespace Hydro.CommonBase
             this.type = type;
             this.value = value;
         }
+    }
+
+    /// <summary>
+    /// 设定值的计算方式
+    /// </summary>
+    public enum SettingCalcType
+    {
+        Add
     }
 
     [Serializable]

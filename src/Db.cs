@@ -79,7 +79,7 @@ namespace Hydro.CommonBase
                 Directory.CreateDirectory("backup");
             }
             string bakfile
-                = string.Format("backup/{0}.{1:yyyy-MM-dd_HH-mm-ss}.bak", Path.GetFileName(path), DateTime.Now);
+                = string.Format("backup/{0}.{1:yyyy-MM-dd_HH-mm-ss-fff}.bak", Path.GetFileName(path), DateTime.Now);
             if (File.Exists(path))
             {
                 // Copying the live file while the connection is open can catch it in the middle of
@@ -94,10 +94,10 @@ namespace Hydro.CommonBase
         {
             if (CanUndo())
             {
-                // Pushes a copy of the current file and then pops that same copy, so the restore
-                // brings back the current state.
-                Save();
+                // Pops the last backup before pushing a copy of the current file, so the restore
+                // brings back the saved state and the current one can be redone.
                 var redofile = stack.Pop();
+                Save();
                 if (File.Exists(redofile))
                 {
                     File.Copy(redofile, path, true);
@@ -109,8 +109,8 @@ namespace Hydro.CommonBase
         {
             if (CanRedo())
             {
-                Save();
                 var redofile = stack.Pop();
+                Save();
                 if (File.Exists(redofile))
                 {
                     File.Copy(redofile, path, true);
@@ -125,7 +125,7 @@ namespace Hydro.CommonBase
 
         public bool CanRedo()
         {
-            // More than one entry is needed because Save runs before the pop.
+            // Redo is offered only while more than one backup is kept.
             return stack.Count > 1;
         }
 

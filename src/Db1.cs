@@ -40,7 +40,7 @@ namespace Hydro.CommonBase
                 Directory.CreateDirectory("backup");
             }
             string bakfile
-                = string.Format("backup/{0}.{1:yyyy-MM-dd_HH-mm-ss}.bak", Path.GetFileName(path), DateTime.Now);
+                = string.Format("backup/{0}.{1:yyyy-MM-dd_HH-mm-ss-fff}.bak", Path.GetFileName(path), DateTime.Now);
             if (File.Exists(path))
             {
                     File.Copy(path, bakfile);
@@ -53,10 +53,10 @@ namespace Hydro.CommonBase
         {
             if (CanUndo())
             {
-                // Saves the current state before popping, so the pop returns this fresh copy and
-                // the file is restored to the state it already has.
-                Save();
+                // Pops the last backup before saving the current state, so the file is restored
+                // to the saved state and the current one can be redone.
                 var redofile = stack.Pop();
+                Save();
                 if (File.Exists(redofile))
                 {
                     File.Copy(redofile, path, true);
@@ -68,8 +68,8 @@ namespace Hydro.CommonBase
         {
             if (CanRedo())
             {
-                Save();
                 var redofile = stack.Pop();
+                Save();
                 if (File.Exists(redofile))
                 {
                     File.Copy(redofile, path, true);
@@ -84,8 +84,7 @@ namespace Hydro.CommonBase
 
         public static bool CanRedo()
         {
-            // Needs two entries because the call to Save inside Redo pushes one more before
-            // popping.
+            // Redo is offered only while more than one backup is kept.
             return stack.Count > 1;
         }
 

@@ -16,7 +16,7 @@ namespace Hydro.CommonBase
     /// placeholder dicts.
     /// </summary>
     [Serializable]
-    public class dict : Dictionary<string, object>
+    public class dict : Dictionary<string, dynamic>
     {
         public dict dic_Type;
         DateTime 发送计时;
@@ -159,7 +159,7 @@ namespace Hydro.CommonBase
         /// it, so a later write to it is lost; test emptyCreate to tell a placeholder from real
         /// content.
         /// </summary>
-        public new object this[string key]
+        public new dynamic this[string key]
         {
             get
             {

@@ -106,7 +106,6 @@ namespace Hydro.CommonBase
             double x0 = 0;
             double accuracy = (double)0.0000001;
             double difference = 1;
-            double errNum = -1;
 
             List<double> roots = new List<double>();
             // There is no iteration cap, so a sequence that never settles within 1e-7 keeps
@@ -122,18 +121,13 @@ namespace Hydro.CommonBase
                 double x1 = x0 - f / f1;
                 difference = Math.Abs(x1 - x0);
                 x0 = x1;
-                // Keeps the largest iterate seen, not necessarily the final converged value.
-                if (x0 > errNum)
-                {
-                    errNum = x0;
-                }
             }
 
-            // A result below zero, including a negative root, is reported as null.
-            if (errNum < 0)
+            // A converged value below zero, including a negative root, is reported as null.
+            if (x0 < 0)
                 roots = null;
             else
-                roots.Add(errNum);
+                roots.Add(x0);
 
             return roots;
         }

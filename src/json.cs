@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
 
@@ -39,4 +40,24 @@ namespace Hydro.CommonBase
         }
     }
 
+    public static class JObjectExtensions
+    {
+        /// <summary>
+        /// Nested objects become dicts and arrays lists; every other token gives its plain value.
+        /// </summary>
+        public static dict Todict(this JObject obj)
+        {
+            var d = new dict();
+            foreach (var property in obj.Properties())
+                d[property.Name] = ToPlain(property.Value);
+            return d;
+        }
+
+        static object ToPlain(JToken token)
+        {
+            if (token is JObject obj) return obj.Todict();
+            if (token is JArray array) return array.Select(ToPlain).ToList();
+            return ((JValue)token).Value;
+        }
+    }
 }
