@@ -773,6 +773,7 @@ namespace Hydro.CommonBase
             param_new.OFunction = new OBJFunction();
             // Throws when OFunction is null.
             param_new.OFunction.value = OFunction.value;
+            param_new.OFunction.variable = OFunction.variable == null ? null : new variable() { ID = OFunction.variable.ID, CalcValue = OFunction.variable.CalcValue, LogicValue = OFunction.variable.LogicValue, objListString = OFunction.variable.objListString };
           
             param_new.buildDict();
 

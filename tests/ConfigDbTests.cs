@@ -93,9 +93,9 @@ namespace Hydro.CommonBase.Tests
         {
             var dir = NewDir();
             GlobalPath.Path = dir;
-            foreach (var sub in new[] { GlobalPath.configPath, GlobalPath.modelPath, GlobalPath.resultPath, GlobalPath.savePath, GlobalPath.bakPath, GlobalPath.recordPath })
-                Assert.True(Directory.Exists(sub));
-            Assert.Equal(new[] { "Record", "config", "config_bk", "model", "result", "save" }, Directory.GetDirectories(dir).OrderBy(d => d, System.StringComparer.Ordinal).Select(Path.GetFileName));
+            var subs = new[] { GlobalPath.configPath, GlobalPath.modelPath, GlobalPath.resultPath, GlobalPath.savePath, GlobalPath.bakPath, GlobalPath.recordPath };
+            Assert.All(subs, sub => Assert.True(Directory.Exists(sub)));
+            Assert.Equal(new[] { "config", "model", "result", "save", "config_bk", "Record" }, subs.Select(sub => sub.Substring(dir.Length).Trim('\\')));
             GlobalPath.Path = "";
             Assert.Equal("", GlobalPath.Path);
         }

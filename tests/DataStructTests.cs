@@ -67,6 +67,7 @@ namespace Hydro.CommonBase.Tests
             Assert.Equal(new[] { "init", "next", "v", "obj" }, m.dict_Name.Keys);
             var clone = m.CloneResult();
             Assert.Equal(7, clone.OFunction.value);
+            Assert.Equal(4, clone.OFunction.variable.ID);
             Assert.Equal(3, clone.dict_ID[2].CalcValue);
             Assert.Equal("{}", clone.dict_ID[1].objListString);
             Assert.Empty(clone.dict_Name);
