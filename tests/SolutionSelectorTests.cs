@@ -4,6 +4,7 @@ using System.Data;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.Sockets;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
 using Xunit;
@@ -111,7 +112,10 @@ namespace Hydro.CommonBase.Tests
         [Fact]
         public void SendOrder_posts_the_text_to_each_url_until_one_fails()
         {
-            int port = new Random().Next(20000, 40000);
+            var free = new TcpListener(IPAddress.Loopback, 0);
+            free.Start();
+            int port = ((IPEndPoint)free.LocalEndpoint).Port;
+            free.Stop();
             var listener = new HttpListener();
             listener.Prefixes.Add($"http://127.0.0.1:{port}/");
             listener.Start();
