@@ -32,8 +32,8 @@ namespace Hydro.CommonBase
             double[] xData = data.Select(p => (double)p.X).ToArray();
             double[] yData = data.Select(p => (double)p.Y).ToArray();
             
-            // 创建二次多项式拟合模型
-            coefficients = (DenseVector)Fit.Polynomial(xData, yData, 2);
+            // 创建多项式拟合模型，默认二次
+            coefficients = (DenseVector)Fit.Polynomial(xData, yData, degree);
 
             isFitted = true;
 
@@ -56,7 +56,7 @@ namespace Hydro.CommonBase
             // them; e.g. [1, 2, 3] at x = 2 gives 1 + 4 + 12 = 17.
             for (int i = 0; i < coefficients.Count; i++)
             {
-                result += (float)(coefficients[i] * Math.Pow(x, i));
+                result += coefficients[i] * Math.Pow(x, i);
             }
 
             return result;

@@ -28,21 +28,27 @@ namespace Hydro.CommonBase
         {
             // Position k may rise only while it stays below totalNum-selectNum+k, leaving room for
             // the positions after it; those are then reset to consecutive values just after it.
-            if (cs[k] < totalNum - selectNum + k)
+            // A loop, not recursion, moves on to the next position, so the stack does not grow
+            // with the number of combinations.
+            while (true)
             {
-                cs[k]++;
-                for (int i = k + 1; i < selectNum; i++)
-                    cs[i] = cs[i - 1] + 1;
-                if (k < selectNum - 1)
-                    k = selectNum - 1;
-                _combine_list.Add((int[])cs.Clone());
-                Get_combine_inc(totalNum, selectNum, cs, k);
-            }
-            else
-            {
-                // Once position 0 can no longer rise, the listing is complete.
-                if (k > 0)
-                    Get_combine_inc(totalNum, selectNum, cs, k - 1);
+                if (cs[k] < totalNum - selectNum + k)
+                {
+                    cs[k]++;
+                    for (int i = k + 1; i < selectNum; i++)
+                        cs[i] = cs[i - 1] + 1;
+                    if (k < selectNum - 1)
+                        k = selectNum - 1;
+                    _combine_list.Add((int[])cs.Clone());
+                }
+                else
+                {
+                    // Once position 0 can no longer rise, the listing is complete.
+                    if (k > 0)
+                        k--;
+                    else
+                        return;
+                }
             }
         }
     }

@@ -261,7 +261,7 @@ namespace Hydro.CommonBase
             // existing connection is used.
             var strJson = gParam.Db.Connection.QueryFirstOrDefault<string>("SELECT FValue FROM MyConfig WHERE FKey='GlobalConfig'");
             // A missing row or a stored "null" gives a default GlobalConfig instead of null.
-            gParam.GlobalConfig = JsonConvert.DeserializeObject<GlobalConfig>(strJson) ?? new GlobalConfig();
+            gParam.GlobalConfig = JsonConvert.DeserializeObject<GlobalConfig>(strJson ?? "null") ?? new GlobalConfig();
             GlobalConfig = gParam.GlobalConfig;
         }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Reflection;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.IO;
@@ -29,7 +30,7 @@ namespace Hydro.CommonBase
 
         /// <summary>
         /// FileMode.Create truncates an existing file; serialization errors are printed to the
-        /// console and not rethrown, so the caller cannot tell whether the save succeeded.
+        /// console and rethrown, so the caller learns that the save failed.
         /// </summary>
         public static void SerialToFile(this object obj, string filePath)
         {
@@ -43,6 +44,7 @@ namespace Hydro.CommonBase
             catch (Exception ex)
             {
                 Console.WriteLine("发生错误：" + ex.Message);
+                throw;
             }
             finally
             {
@@ -75,8 +77,8 @@ namespace Hydro.CommonBase
             return newInstance;
         }
         /// <summary>
-        /// Copies every instance field of a class recursively, private ones included; a reference
-        /// cycle in the graph recurses with no end.
+        /// Copies every instance field of a class recursively, private ones and those of its base
+        /// classes included; a reference cycle in the graph recurses with no end.
         /// </summary>
         public static object DeepCopy(this object obj)
         {
@@ -106,7 +108,9 @@ namespace Hydro.CommonBase
                 // The copy is made with a parameterless constructor, so a class without one throws
                 // here.
                 object toret = Activator.CreateInstance(obj.GetType());
-                FieldInfo[] fields = type.GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
+                var fields = new List<FieldInfo>();
+                for (Type t = type; t != null; t = t.BaseType)
+                    fields.AddRange(t.GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly));
                 foreach (FieldInfo field in fields)
                 {
                     object fieldValue = field.GetValue(obj);

@@ -58,6 +58,7 @@ namespace Hydro.CommonBase
             // The whole workbook is read even when only one sheet is wanted, and RowLimit is not
             // used.
             DataSet ds = ExcelToDs(filePath, firstRowNames);
+            if (ds == null) return null;
             // An int index outside the sheet count throws; other boxed types such as long fall
             // through and return null.
             if (sheetTag.GetType() == typeof(int))
@@ -408,8 +409,8 @@ namespace Hydro.CommonBase
         public static void GetExcelByDataTable(DataTable dt, string file)
         {
             DataSet ds = new DataSet();
-            // A DataTable already owned by another DataSet makes this Add throw.
-            ds.Tables.Add(dt);
+            // A copy is added, as a DataTable may already belong to another DataSet.
+            ds.Tables.Add(dt.Copy());
             GetExcelByDataSet(ds, file);
         }
 

@@ -7,7 +7,7 @@ namespace Hydro.CommonBase
     {
         /// <summary>
         /// Returns silently when the source is missing, and any copy failure is swallowed, so
-        /// callers cannot tell whether the copy happened.
+        /// callers cannot tell whether the copy happened. A missing target folder is created.
         /// </summary>
         public static void Copy(string source, string destination, bool isOverWrite = true)
         {
@@ -16,10 +16,12 @@ namespace Hydro.CommonBase
             //去除只读属性
             if (theSourceFileInfo.IsReadOnly) theSourceFileInfo.IsReadOnly = false;
 
-            // The returned directory name is discarded; no directory is created, so a missing
-            // target folder makes the copy fail quietly.
-            Path.GetDirectoryName(destination);
-            try { File.Copy(source, destination, isOverWrite); }
+            var theDirectory = Path.GetDirectoryName(destination);
+            try
+            {
+                if (!string.IsNullOrEmpty(theDirectory)) Directory.CreateDirectory(theDirectory);
+                File.Copy(source, destination, isOverWrite);
+            }
             catch (Exception) { }
         }
     }

@@ -7,8 +7,8 @@ namespace Hydro.CommonBase
     public class IndexedDictionary<TKey, TValue> : Dictionary<TKey, TValue>
     {
         /// <summary>
-        /// Parallel key list records insertion order for the positional indexer; only Add and
-        /// Remove keep it in sync, so the base Clear or index-setter leave it stale.
+        /// Parallel key list records insertion order for the positional indexer; Add, Remove,
+        /// Clear and the key indexer keep it in sync.
         /// </summary>
         List<TKey> keys = new List<TKey>();
 
@@ -16,6 +16,18 @@ namespace Hydro.CommonBase
         {
             get { return base[keys[index]]; }
             set { base[keys[index]] = value; }
+        }
+
+        public new TValue this[TKey key]
+        {
+            get { return base[key]; }
+            set { if (!ContainsKey(key)) keys.Add(key); base[key] = value; }
+        }
+
+        public new void Clear()
+        {
+            base.Clear();
+            keys.Clear();
         }
 
         public void Add(TKey key, TValue value)

@@ -47,8 +47,8 @@ namespace Hydro.CommonBase
         /// <param name="level">0-默认,其他层级</param>
         public static void Add(string txt,string name= "default", int mode = 0,  int level = 0 )
         {
-            // Add, Output and OpenFile enumerate or change the same dictionaries. Clear and
-            // OpenFile do this without taking lockObj.
+            // Add, Output, Clear and OpenFile enumerate or change the same dictionaries, each
+            // under lockObj.
             if (!Enable) return;
             lock (lockObj)
             {
@@ -98,8 +98,11 @@ namespace Hydro.CommonBase
         /// </summary>
         public static void Clear()
         {
-            sbs.Clear();
-            ts.Clear();
+            lock (lockObj)
+            {
+                sbs.Clear();
+                ts.Clear();
+            }
         }
 
         /// <summary>
@@ -148,7 +151,9 @@ namespace Hydro.CommonBase
         /// </summary>
         public static void OpenFile()
         {
-            foreach (var name in sbs.Keys)
+            string[] names;
+            lock (lockObj) names = sbs.Keys.ToArray();
+            foreach (var name in names)
             {
                  var a = (name == "default" ? "" : name);
                 var tmp = Path.Combine("Log\\", "log_" + a + ".lua");

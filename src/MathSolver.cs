@@ -101,16 +101,17 @@ namespace Hydro.CommonBase
         /// </summary>
         public static List<double> Solve(double a, double b, double c, double d, double e)
         {
-            // Newton iteration starts at zero; if the derivative there is zero the step divides by
-            // zero.
+            // Newton iteration starts at zero; where the derivative is zero the start moves on
+            // by one instead of dividing by zero.
             double x0 = 0;
             double accuracy = (double)0.0000001;
             double difference = 1;
+            int iterations = 0;
 
             List<double> roots = new List<double>();
-            // There is no iteration cap, so a sequence that never settles within 1e-7 keeps
-            // looping.
-            while (difference > accuracy)
+            // A sequence that does not settle within 1e-7 in 1000 steps, as when there is no
+            // real root, stops there.
+            while (difference > accuracy && iterations++ < 1000)
             {
                 double x02 = x0 * x0;
                 double x03 = x02 * x0;
@@ -118,13 +119,15 @@ namespace Hydro.CommonBase
 
                 double f = a * x04 + b * x03 + c * x02 + d * x0 + e;
                 double f1 = 4 * a * x03 + 3 * b * x02 + 2 * c * x0 + d;
+                if (f1 == 0) { x0 += 1; continue; }
                 double x1 = x0 - f / f1;
                 difference = Math.Abs(x1 - x0);
                 x0 = x1;
             }
 
-            // A converged value below zero, including a negative root, is reported as null.
-            if (x0 < 0)
+            // A value that did not converge, or one below zero, including a negative root, is
+            // reported as null.
+            if (!(difference <= accuracy) || x0 < 0)
                 roots = null;
             else
                 roots.Add(x0);

@@ -93,15 +93,18 @@ namespace Hydro.CommonBase
                         DateTime currentTime = dateTime;
                         DateTime tenMinutesAgo = currentTime.AddMinutes(-CachedMinute);
 
-                        // The interactive path filters by write time, while the non-interactive
-                        // path filters by the time in the file name, so the two paths can choose
-                        // different files.
+                        // The interactive path filters the result files by write time, while the
+                        // non-interactive path filters by the time in the file name, so the two
+                        // paths can choose different files. Each input file follows its result
+                        // file, and both lists are sorted by name, so they pair by position.
                         var jsonFiles = Directory.GetFiles(configPath, "*.json")
                                                  .Where(file => File.GetLastWriteTime(file) >= tenMinutesAgo && File.GetLastWriteTime(file) <= currentTime)
+                                                 .OrderBy(file => file)
                                                  .ToArray();
 
                         var inputFiles = Directory.GetFiles(configPath, "*.input")
-                                                  .Where(file => File.GetLastWriteTime(file) >= tenMinutesAgo && File.GetLastWriteTime(file) <= currentTime)
+                                                  .Where(file => jsonFiles.Contains(Path.ChangeExtension(file, ".json")))
+                                                  .OrderBy(file => file)
                                                   .ToArray();
 
                         cachedGJPDFiles = jsonFiles.ToList();
@@ -208,8 +211,16 @@ namespace Hydro.CommonBase
                     }
                     else
                     {
-                        var jsonText = File.ReadAllText(file);
-                        par = JsonConvert.DeserializeObject<LogicModelParams>(jsonText);
+                        // Read as the reference file is: compressed first, then plain JSON.
+                        try
+                        {
+                            par = MessageCompressHelper.ReadCompressedBase64FromFile<LogicModelParams>(file);
+                        }
+                        catch
+                        {
+                            var jsonText = File.ReadAllText(file);
+                            par = JsonConvert.DeserializeObject<LogicModelParams>(jsonText);
+                        }
                         ParamBuffer.dict.TryAdd(fileFullName, par.CloneResult());
                     }
 
@@ -343,10 +354,10 @@ namespace Hydro.CommonBase
         {
             if(File.Exists(filename))filename = new System.IO.FileInfo(filename).Name;
             string dateFormat = "yyyy'年'MM'月'dd'日'HH'时'mm'分'";
-            // The file name must have at least three '_'-separated parts, and the third must hold
-            // the Chinese date format; otherwise Split throws. A part that fails to parse gives
-            // DateTime.MinValue, which falls outside the window.
-            DateTime.TryParseExact(filename.Split('_')[2], dateFormat, null, System.Globalization.DateTimeStyles.None, out DateTime dateTime);
+            // The third '_'-separated part of the file name holds the Chinese date format. A name
+            // with fewer parts, or a part that fails to parse, gives DateTime.MinValue, which falls
+            // outside the window.
+            DateTime.TryParseExact(filename.Split('_').ElementAtOrDefault(2), dateFormat, null, System.Globalization.DateTimeStyles.None, out DateTime dateTime);
             return dateTime;
         }
 
@@ -515,10 +526,11 @@ namespace Hydro.CommonBase
             // Column positions are fixed: 1 and 2 hold the recommended pressures, 3 the change
             // code, 4 and 5 the current pressures, 6–10 and 11–15 the changed pumps, 16–20 and
             // 21–25 the running pumps, 26–30 and 31–35 the water sources, and 36–39 the flows.
-            // Current values are read from the last view row, count.
+            // Current values are read from the last view row, count; recommended ones from the
+            // best row.
             string outputString = $"{now:HH:mm}\r\n方案内容：\r\n"
                 + $"\uF0B2\t当前运行方案：\r\n立新：{ssPumpOn} 出厂压力：{dv[count][4]:0.000}MPa 出厂流量：{dv[count][38]:0}m³/h\r\n凤凰：{fhPumpOn} 出厂压力：{dv[count][5]:0.000}MPa 出厂流量：{dv[count][39]:0}m³/h\r\n"
-                + $"\uF0B2\t推荐方案：\r\n立新：{ssPumpChange} 出厂压力：{dv[bestRowIndex][1]:0.000}MPa 出厂流量：{dv[count][36]:0}m³/h\r\n凤凰：{fhPumpChange} 出厂压力：{dv[bestRowIndex][2]:0.000}MPa 出厂流量：{dv[count][37]:0}m³/h\r\n{ssWaterSource}{fhWaterSource}\r\n";
+                + $"\uF0B2\t推荐方案：\r\n立新：{ssPumpChange} 出厂压力：{dv[bestRowIndex][1]:0.000}MPa 出厂流量：{dv[bestRowIndex][36]:0}m³/h\r\n凤凰：{fhPumpChange} 出厂压力：{dv[bestRowIndex][2]:0.000}MPa 出厂流量：{dv[bestRowIndex][37]:0}m³/h\r\n{ssWaterSource}{fhWaterSource}\r\n";
             outputString = outputString.Trim('\n').Trim(' ');
             return outputString;
         }

@@ -47,6 +47,9 @@ namespace Hydro.CommonBase.Tests
             Assert.Null(oldQuene.RequestQueues);
             Assert.Equal(80, again.GlobalConfig.Ext.populationNum);
             Assert.Equal(20, again.GlobalConfig.Ext.iterationNum);
+            // with no GlobalConfig row the defaults are used
+            first.Db.Connection.Execute("DELETE FROM MyConfig WHERE FKey='GlobalConfig'");
+            Assert.Equal(50, new GeneticParams(null, first).GlobalConfig.Ext.populationNum);
             again.Dispose();
         }
 

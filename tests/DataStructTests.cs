@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using Xunit;
 
@@ -109,10 +110,15 @@ namespace Hydro.CommonBase.Tests
             Assert.Equal(1, bin.ScadaPoints[0].Value);
             Assert.Equal(1, fields.ScadaPoints[0].Value);
             Assert.Equal(4, fields.Period);
+            // the entries of a Dictionary subclass live in its base class's private fields
+            var indexed = new IndexedDictionary<string, int>();
+            indexed.Add("a", 1);
+            Assert.Equal(1, ((IndexedDictionary<string, int>)indexed.DeepCopy())[0]);
             var file = Path.GetTempFileName();
             p.SerialToFile(file);
             using (var fs = File.OpenRead(file))
                 Assert.Equal(9, ((WdnmoParam)new BinaryFormatter().Deserialize(fs)).ScadaPoints[0].Value);
+            Assert.Throws<SerializationException>(() => new Db().SerialToFile(file));
         }
 
         [Fact]

@@ -48,6 +48,10 @@ namespace Hydro.CommonBase.Tests
             Assert.Equal("Sheet1", ds.Tables[0].TableName);
             Assert.Equal("0.35", ds.Tables[0].Rows[0]["压力"]);
             Assert.Equal(2, ExcelReader.GetSheetInfo(file).Rows.Count);
+            // a table read by ExcelToDt still belongs to its DataSet
+            var again = NewFile(".xls");
+            ExcelReader.GetExcelByDataTable(ExcelReader.ExcelToDt(file), again);
+            Assert.Equal("立新", ExcelReader.ExcelToDt(again).Rows[0]["名称"]);
             var two = new DataSet();
             two.Tables.Add(Table());
             two.Tables.Add(new DataTable("empty"));

@@ -63,6 +63,10 @@ namespace Hydro.CommonBase.Tests
             Assert.Equal(5, d["b"]);
             Assert.Throws<ArgumentException>(() => d.Add("b", 9));
             Assert.Equal(3, d[1]);
+            d.Clear();
+            d["x"] = 1;
+            d.Add("y", 2);
+            Assert.Equal(2, d[1]);
         }
 
         [Fact]
@@ -94,6 +98,8 @@ namespace Hydro.CommonBase.Tests
             Assert.Equal("new", File.ReadAllText(dst));
             FileCopy.Copy(Path.Combine(dir, "none"), dst);
             Assert.Equal(2, Directory.GetFiles(dir).Length);
+            FileCopy.Copy(src, Path.Combine(dir, "sub", "c.txt"));
+            Assert.Equal("newer", File.ReadAllText(Path.Combine(dir, "sub", "c.txt")));
         }
 
         [Fact]

@@ -53,6 +53,8 @@ namespace Hydro.CommonBase.Tests
             Assert.All(list, c => Assert.True(c.Max() <= 4 && c[0] < c[1] && c[1] < c[2]));
             Assert.Equal(10, list.Select(c => string.Join(",", c)).Distinct().Count());
             Assert.Equal(6, Combine.Get_combine_list(4, 2).Count);
+            // a hundred thousand combinations need no deeper stack than six
+            Assert.Equal(101025, Combine.Get_combine_list(450, 2).Count);
         }
 
         [Fact]
@@ -69,6 +71,9 @@ namespace Hydro.CommonBase.Tests
             Assert.True(Math.Abs(Math.Pow(x, 4) + x - 18) < 1e-6);
             // x⁴ - x - 18 converges from 0 to its root -2: reported as null
             Assert.Null(MathSolver.Solve(1, 0, 0, -1, -18));
+            // x⁴ - 16 has a flat start at 0; x⁴ + x + 1 has no real root and gives null
+            Assert.Equal(2, MathSolver.Solve(1, 0, 0, 0, -16).Single(), 6);
+            Assert.Null(MathSolver.Solve(1, 0, 0, 1, 1));
         }
     }
 }

@@ -6,6 +6,9 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading.Tasks;
+using System.Windows.Forms;
+using MessagePack;
+using MessagePack.Resolvers;
 using Newtonsoft.Json;
 using Xunit;
 
@@ -67,7 +70,8 @@ namespace Hydro.CommonBase.Tests
             File.WriteAllText(NewResultFolder() + "UserPath.ini", dir);
             Write(dir, 2, Scheme(0.30, 0.31, 700));
             Write(dir, 3, Scheme(0.33, 0.29, 700, 0.30, 0.30));  // pressures move apart by 3 m: refused
-            Write(dir, 4, Scheme(0.31, 0.31, 700));
+            var own = Scheme(0.31, 0.31, 700); own[35] = 1200; own[36] = 2200;  // its own recommended flows
+            Write(dir, 4, own);
             var far = Scheme(0.31, 0.31, 700); far[39] = 5000;   // 福永目标 too high: refused
             Write(dir, 5, far);
             Write(dir, 6, Scheme(0.32, 0.31, 700));
@@ -85,7 +89,7 @@ namespace Hydro.CommonBase.Tests
             int best = dt.Rows.IndexOf(dt.Rows.Cast<DataRow>().Single(r => (string)r["标记"] == "√"));
             var order = SolutionSelector.getOrderTxt(dt.DefaultView, best);
             Assert.EndsWith("方案内容：\r\n\uF0B2\t当前运行方案：\r\n立新：1#2# 出厂压力：0.310MPa 出厂流量：1100m³/h\r\n凤凰：3# 出厂压力：0.320MPa 出厂流量：2100m³/h\r\n"
-                + "\uF0B2\t推荐方案：\r\n立新： 出厂压力：0.310MPa 出厂流量：1000m³/h\r\n凤凰：2# 出厂压力：0.310MPa 出厂流量：2000m³/h\r\n立新关闭1#\r", order);
+                + "\uF0B2\t推荐方案：\r\n立新： 出厂压力：0.310MPa 出厂流量：1200m³/h\r\n凤凰：2# 出厂压力：0.310MPa 出厂流量：2200m³/h\r\n立新关闭1#\r", order);
             Assert.Null(SolutionSelector.getOrderTxt(dt.DefaultView, -1));
             Assert.Equal(4, SolutionSelector.GetWdnmoParam(dt.DefaultView, best).Period);
         }
@@ -97,16 +101,51 @@ namespace Hydro.CommonBase.Tests
             Write(dir, 7, Scheme(0.31, 0.31, 0), 0);
             Write(dir, 8, Scheme(0.31, 0.31, 700), 0);
             Write(dir, 9, Scheme(0.31, 0.32, 700), 0);
-            for (int run = 0; run < 2; run++)
+            // a name with no time in it is left out
+            File.WriteAllText(Path.Combine(dir, "notes.json"), "{}");
+            var options = MessagePackSerializer.DefaultOptions;
+            try
             {
-                // 3 minutes back from 08:10 and default threshold and passes; a second run reads the cache
-                var dt = SolutionSelector.GetBestSolutionDict(false, "3", 99, out int valid, Now);
-                Assert.Equal("×||√", string.Join("|", dt.Rows.Cast<DataRow>().Select(r => r["标记"])));
-                Assert.Equal(2, valid);
+                // the files before the reference one are stored compressed
+                MessagePackSerializer.DefaultOptions = ContractlessStandardResolver.Options;
+                foreach (var file in new[] { 7, 8 }.Select(minute => Path.Combine(dir, $"R_1_2024年01月31日08时0{minute}分_{minute}.json")))
+                    MessageCompressHelper.SaveCompressedBase64ToFile(JsonConvert.DeserializeObject<LogicModelParams>(File.ReadAllText(file)), file);
+                for (int run = 0; run < 2; run++)
+                {
+                    // 3 minutes back from 08:10 and default threshold and passes; a second run reads the cache
+                    var dt = SolutionSelector.GetBestSolutionDict(false, "3", 99, out int valid, Now);
+                    Assert.Equal("×||√", string.Join("|", dt.Rows.Cast<DataRow>().Select(r => r["标记"])));
+                    Assert.Equal(2, valid);
+                }
             }
+            finally { MessagePackSerializer.DefaultOptions = options; }
             var none = SolutionSelector.GetBestSolutionDict(false, "10", 99, out int zero, Now.AddHours(1));
             Assert.Empty(none.Columns);
             Assert.Equal(0, zero);
+        }
+
+        [Fact]
+        public void Automatic_choice_by_write_time_pairs_each_result_with_its_input()
+        {
+            var dir = NewResultFolder();
+            foreach (int minute in new[] { 9, 4, 6 })
+            {
+                Write(dir, minute, Scheme(0.31, 0.31, 700));
+                foreach (var file in Directory.GetFiles(dir, $"*_{minute}.*"))
+                    File.SetLastWriteTime(file, Now.AddMinutes(-1));
+            }
+            // the input of 08:04 was written before the window opened
+            File.SetLastWriteTime(Path.Combine(dir, "R_1_2024年01月31日08时04分_4.input"), Now.AddMinutes(-30));
+            DataTable dt;
+            using (var timer = new Timer { Interval = 100 })
+            {
+                // answers 是 (automatic) in place of a person
+                timer.Tick += (s, e) => { foreach (Form f in Application.OpenForms.Cast<Form>().ToList()) f.DialogResult = DialogResult.Yes; };
+                timer.Start();
+                dt = SolutionSelector.GetBestSolutionDict(true, "10,3,2", 7, out int valid, Now);
+            }
+            Assert.Equal(new[] { 4, 6, 9 }, dt.Rows.Cast<DataRow>().Select(r => ((DateTime)r["时间"]).Minute));
+            Assert.All(dt.Rows.Cast<DataRow>(), r => Assert.Equal(Path.ChangeExtension((string)r["结果文件"], ".input"), r["接口文件"]));
         }
 
         [Fact]
