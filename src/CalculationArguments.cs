@@ -182,12 +182,12 @@ namespace Hydro.CommonBase
                     idx++;
                 }
 
-                // 如果目标概率小于概率数组的第一个元素，返回 0
+                // 如果目标概率不小于概率数组的第一个元素，按标准正态分布求 Z 值
                 if (idx == 0)
                 {
-                    // Reached whenever alpha is 0.1 or more, so confidence levels of 80 or below
-                    // give z = 0 and a zero-width band.
-                    return 0;
+                    // Reached whenever alpha is 0.1 or more, that is for confidence levels of 80
+                    // or below.
+                    return -MathNet.Numerics.Distributions.Normal.InvCDF(0, 1, alpha);
                 }
 
                 // 如果目标概率大于概率数组的最后一个元素，返回对应的 Z 值

@@ -114,11 +114,11 @@ namespace Hydro.CommonBase
                 foreach (FieldInfo field in fields)
                 {
                     object fieldValue = field.GetValue(obj);
-                    // Null fields are skipped and keep whatever value the constructor assigned to
-                    // them.
+                    // Null fields stay null in the copy, whatever the constructor assigned to them.
                     if (fieldValue == null)
-                        continue;
-                    field.SetValue(toret, DeepCopy(fieldValue));
+                        field.SetValue(toret, null);
+                    else
+                        field.SetValue(toret, DeepCopy(fieldValue));
                 }
                 return toret;
             }

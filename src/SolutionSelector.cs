@@ -122,8 +122,9 @@ namespace Hydro.CommonBase
                                          .OrderBy(file => file)
                                          .ToArray();
 
+                // As on the interactive path, each input file follows its result file.
                 var inputFiles = Directory.GetFiles(configPath, "*.input")
-                                          .Where(file => getTimeByFileName(file) >= tenMinutesAgo && getTimeByFileName(file) <= currentTime)
+                                          .Where(file => jsonFiles.Contains(Path.ChangeExtension(file, ".json")))
                                           .OrderBy(file => file)
                                           .ToArray();
                 cachedGJPDFiles = jsonFiles.ToList();

@@ -38,8 +38,8 @@ namespace Hydro.CommonBase.Tests
             Assert.Equal(new[] { 0.04, 3.96 }, ConfidenceRangeHelper.GetConfidenceRange(data).Select(v => Math.Round(v, 6)));
             // 98.5 % looks up 0.0075, halfway between 0.01 (2.33) and 0.005 (2.575)
             Assert.Equal(2 + 2.4525, ConfidenceRangeHelper.GetConfidenceRange(data, 98.5)[1], 6);
-            // 70 % falls before the table: zero width
-            Assert.Equal(new[] { 2.0, 2.0 }, ConfidenceRangeHelper.GetConfidenceRange(data, 70));
+            // 70 % falls before the table: z of the normal distribution at 0.15
+            Assert.Equal(2 + 1.036433, ConfidenceRangeHelper.GetConfidenceRange(data, 70)[1], 6);
             Assert.True(double.IsNaN(ConfidenceRangeHelper.GetConfidenceRange(new List<double> { 5 })[0]));
         }
 

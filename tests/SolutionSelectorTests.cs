@@ -80,6 +80,7 @@ namespace Hydro.CommonBase.Tests
             Write(dir, 8, other);
             Write(dir, 9, Scheme(0.31, 0.32, 700));
             Write(dir, 0, Scheme(0.31, 0.31, 700));              // 08:00 is the window's edge
+            File.WriteAllText(Path.Combine(dir, "R_1_2024年01月31日08时01分_1.input"), "{}");  // a run with no result
             var dt = SolutionSelector.GetBestSolutionDict(false, "10,3,2", 7, out int valid, Now);
             Assert.Equal(new[] { 0, 2, 4, 6, 7, 9 }, dt.Rows.Cast<DataRow>().Select(r => ((DateTime)r["时间"]).Minute));
             Assert.Equal("|√||×|", string.Join("|", dt.Rows.Cast<DataRow>().Select(r => r["标记"]).Skip(1)));
