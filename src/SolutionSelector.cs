@@ -96,7 +96,7 @@ namespace Hydro.CommonBase
                         // The interactive path filters the result files by write time, while the
                         // non-interactive path filters by the time in the file name, so the two
                         // paths can choose different files. Each input file follows its result
-                        // file, and both lists are sorted by name, so they pair by position.
+                        // file of the same name, and the result files are sorted by name.
                         var jsonFiles = Directory.GetFiles(configPath, "*.json")
                                                  .Where(file => File.GetLastWriteTime(file) >= tenMinutesAgo && File.GetLastWriteTime(file) <= currentTime)
                                                  .OrderBy(file => file)
@@ -275,11 +275,10 @@ namespace Hydro.CommonBase
                         points.Add(new PointF3D(doubles[0], doubles[1], doubles[2], dt.Rows.Count));
                         if (cachedGJPDInputFiles.Count != 0) 
                         {
-                            // This pairs the input and result files by position, so both lists
-                            // must hold the same number of files in the same order. The automatic
-                            // path orders both by name; the clipboard and dialog paths fill no
+                            // The input file is the one with the result file's name, so a result
+                            // without its input gets none. The clipboard and dialog paths fill no
                             // input files, so these columns are absent there.
-                            newRow["接口文件"] = cachedGJPDInputFiles[i];
+                            newRow["接口文件"] = cachedGJPDInputFiles.Find(f => Path.ChangeExtension(f, ".json") == file);
                             newRow["结果文件"] = cachedGJPDFiles[i];
                         }
                         dt.Rows.Add(newRow);

@@ -135,8 +135,9 @@ namespace Hydro.CommonBase.Tests
                 foreach (var file in Directory.GetFiles(dir, $"*_{minute}.*"))
                     File.SetLastWriteTime(file, Now.AddMinutes(-1));
             }
-            // the input of 08:04 was written before the window opened
+            // the input of 08:04 was written before the window opened; 08:06 has none
             File.SetLastWriteTime(Path.Combine(dir, "R_1_2024年01月31日08时04分_4.input"), Now.AddMinutes(-30));
+            File.Delete(Path.Combine(dir, "R_1_2024年01月31日08时06分_6.input"));
             DataTable dt;
             using (var timer = new Timer { Interval = 100 })
             {
@@ -146,7 +147,8 @@ namespace Hydro.CommonBase.Tests
                 dt = SolutionSelector.GetBestSolutionDict(true, "10,3,2", 7, out int valid, Now);
             }
             Assert.Equal(new[] { 4, 6, 9 }, dt.Rows.Cast<DataRow>().Select(r => ((DateTime)r["时间"]).Minute));
-            Assert.All(dt.Rows.Cast<DataRow>(), r => Assert.Equal(Path.ChangeExtension((string)r["结果文件"], ".input"), r["接口文件"]));
+            foreach (DataRow r in dt.Rows)
+                Assert.Equal(((DateTime)r["时间"]).Minute == 6 ? null : Path.ChangeExtension((string)r["结果文件"], ".input"), r["接口文件"] as string);
         }
 
         [Fact]
