@@ -104,7 +104,6 @@ namespace Hydro.CommonBase
 
                         var inputFiles = Directory.GetFiles(configPath, "*.input")
                                                   .Where(file => jsonFiles.Contains(Path.ChangeExtension(file, ".json")))
-                                                  .OrderBy(file => file)
                                                   .ToArray();
 
                         cachedGJPDFiles = jsonFiles.ToList();
