@@ -86,7 +86,7 @@ namespace Hydro.CommonBase
         {
             DataSet ds;
 
-            var type = Path.GetExtension(filePath).ToLower();
+            var type = Path.GetExtension(filePath)?.ToLower();
             // FileShare.ReadWrite allows reading a file that Excel still has open for writing.
             using (var fs = new FileStream(filePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))//首先将Excel文件读到流中
             {
@@ -132,7 +132,7 @@ namespace Hydro.CommonBase
         {
             DataTable dt;
 
-            var type = Path.GetExtension(filePath).ToLower();
+            var type = Path.GetExtension(filePath)?.ToLower();
             using (var fs = new FileStream(filePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))//首先将Excel文件读到流中
             {
                 IExcelDataReader reader = null;

@@ -6,8 +6,8 @@ namespace Hydro.CommonBase
     public static class FileCopy
     {
         /// <summary>
-        /// Returns silently when the source is missing, and any copy failure is swallowed, so
-        /// callers cannot tell whether the copy happened. A missing target folder is created.
+        /// Returns silently when the source is missing, or when the target exists and isOverWrite
+        /// is false; any other copy failure is thrown. A missing target folder is created.
         /// </summary>
         public static void Copy(string source, string destination, bool isOverWrite = true)
         {
@@ -22,7 +22,7 @@ namespace Hydro.CommonBase
                 if (!string.IsNullOrEmpty(theDirectory)) Directory.CreateDirectory(theDirectory);
                 File.Copy(source, destination, isOverWrite);
             }
-            catch (Exception) { }
+            catch (IOException) when (!isOverWrite && File.Exists(destination)) { }
         }
     }
 }

@@ -283,8 +283,9 @@ namespace Hydro.CommonBase
                         dt.Rows.Add(newRow);
                     }
                 }
-                catch
+                catch (Exception ex)
                 {
+                    Log.Add(file + "：" + ex.Message);
                 }
             }
             dt.Columns.Add("标记");
