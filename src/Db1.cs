@@ -41,6 +41,8 @@ namespace Hydro.CommonBase
             }
             string bakfile
                 = string.Format("backup/{0}.{1:yyyy-MM-dd_HH-mm-ss-fff}.bak", Path.GetFileName(path), DateTime.Now);
+            // A backup popped by Undo or Redo may still hold this millisecond's name.
+            while (File.Exists(bakfile)) bakfile = bakfile.Insert(bakfile.Length - ".bak".Length, "_");
             if (File.Exists(path))
             {
                     File.Copy(path, bakfile);

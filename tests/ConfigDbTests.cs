@@ -92,6 +92,37 @@ namespace Hydro.CommonBase.Tests
         }
 
         [Fact]
+        public void Save_edit_and_undo_back_to_back_restore_the_saved_state()
+        {
+            var db = new Db();
+            db.Init(Path.Combine(NewDir(), "config.wdb"));
+            Db1.Init(Path.Combine(NewDir(), "config.wdb"));
+            for (int i = 0; i < 10; i++)
+            {
+                db.Save();
+                Set(db.Connection, "B");
+                db.Save();
+                Set(db.Connection, "C");
+                db.Undo();
+                Assert.Equal("B", Value(db.Connection));
+                db.Redo();
+                Assert.Equal("C", Value(db.Connection));
+                Db1.Save();
+                Set(Db1.Connection, "B");
+                Db1.Save();
+                Set(Db1.Connection, "C");
+                Db1.Undo();
+                Assert.Equal("B", Value(Db1.Connection));
+                Db1.Redo();
+                Assert.Equal("C", Value(Db1.Connection));
+            }
+            db.ClearBackup();
+            Db1.ClearBackup();
+            db.Close();
+            Db1.Connection.Close();
+        }
+
+        [Fact]
         public void GlobalPath_creates_its_folders_under_the_program_folder()
         {
             var dir = NewDir();
