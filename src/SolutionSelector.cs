@@ -48,14 +48,14 @@ namespace Hydro.CommonBase
             bool isClipboard = false;
             int CachedMinute = 10;
             double Threshold = 3;
-            int SetsNumer = 2;
+            int SetsNumber = 2;
             string[] parts = ConfigString.Split(',');
 
             // The config string is "minutes,threshold,passes". A missing or unparsable part leaves
             // 0 rather than the default, because TryParse writes 0 when it fails.
             if (parts.Length > 0) int.TryParse(parts[0], out CachedMinute);
             if (parts.Length > 1) double.TryParse(parts[1], out Threshold);
-            if (parts.Length > 2) int.TryParse(parts[2], out SetsNumer);
+            if (parts.Length > 2) int.TryParse(parts[2], out SetsNumber);
 
             if (is界面)
             {
@@ -91,14 +91,14 @@ namespace Hydro.CommonBase
                     else
                     {
                         DateTime currentTime = dateTime;
-                        DateTime tenMinutesAgo = currentTime.AddMinutes(-CachedMinute);
+                        DateTime earliestTime = currentTime.AddMinutes(-CachedMinute);
 
                         // The interactive path filters the result files by write time, while the
                         // non-interactive path filters by the time in the file name, so the two
                         // paths can choose different files. Each input file follows its result
                         // file of the same name, and the result files are sorted by name.
                         var jsonFiles = Directory.GetFiles(configPath, "*.json")
-                                                 .Where(file => File.GetLastWriteTime(file) >= tenMinutesAgo && File.GetLastWriteTime(file) <= currentTime)
+                                                 .Where(file => File.GetLastWriteTime(file) >= earliestTime && File.GetLastWriteTime(file) <= currentTime)
                                                  .OrderBy(file => file)
                                                  .ToArray();
 
@@ -114,10 +114,10 @@ namespace Hydro.CommonBase
             else
             {
                 DateTime currentTime = dateTime;
-                DateTime tenMinutesAgo = currentTime.AddMinutes(-CachedMinute);
+                DateTime earliestTime = currentTime.AddMinutes(-CachedMinute);
 
                 var jsonFiles = Directory.GetFiles(configPath, "*.json")
-                                         .Where(file => getTimeByFileName(file) >= tenMinutesAgo && getTimeByFileName(file) <= currentTime)
+                                         .Where(file => getTimeByFileName(file) >= earliestTime && getTimeByFileName(file) <= currentTime)
                                          .OrderBy(file => file)
                                          .ToArray();
 
@@ -298,11 +298,11 @@ namespace Hydro.CommonBase
             {
                 List<PointF3D> filteredPoints = points;
                 // Clustering first keeps the largest group of points lying within distance 1 of a
-                // group's first point. The spread filter then runs SetsNumer times on what
+                // group's first point. The spread filter then runs SetsNumber times on what
                 // remains, and the best row is the survivor with the smallest summed distance to
                 // the others.
                 filteredPoints = calcFilterPointsBySets(filteredPoints, 1);
-                for (int i = 0; i < SetsNumer; i++) 
+                for (int i = 0; i < SetsNumber; i++) 
                     filteredPoints = calcFilterPoints(filteredPoints, Threshold);
                 var minDistancePoint = calcMinPoint(filteredPoints);
                 for (int i = 0; i < dt.Rows.Count; i++)
@@ -322,18 +322,18 @@ namespace Hydro.CommonBase
 
         private static List<double> getScadaPumpStatusList(dict di)
         {
-            List<double> reurnValue = new List<double>();
-            reurnValue.Add(di["凤凰水厂1#泵状态_SCADA"]);
-            reurnValue.Add(di["凤凰水厂2#泵状态_SCADA"]);
-            reurnValue.Add(di["凤凰水厂3#泵状态_SCADA"]);
-            reurnValue.Add(di["凤凰水厂4#泵状态_SCADA"]);
-            reurnValue.Add(di["凤凰水厂5#泵状态_SCADA"]);
-            reurnValue.Add(di["立新水厂1#泵状态_SCADA"]);
-            reurnValue.Add(di["立新水厂2#泵状态_SCADA"]);
-            reurnValue.Add(di["立新水厂3#泵状态_SCADA"]);
-            reurnValue.Add(di["立新水厂4#泵状态_SCADA"]);
-            reurnValue.Add(di["立新水厂5#泵状态_SCADA"]);
-            return reurnValue;
+            List<double> returnValue = new List<double>();
+            returnValue.Add(di["凤凰水厂1#泵状态_SCADA"]);
+            returnValue.Add(di["凤凰水厂2#泵状态_SCADA"]);
+            returnValue.Add(di["凤凰水厂3#泵状态_SCADA"]);
+            returnValue.Add(di["凤凰水厂4#泵状态_SCADA"]);
+            returnValue.Add(di["凤凰水厂5#泵状态_SCADA"]);
+            returnValue.Add(di["立新水厂1#泵状态_SCADA"]);
+            returnValue.Add(di["立新水厂2#泵状态_SCADA"]);
+            returnValue.Add(di["立新水厂3#泵状态_SCADA"]);
+            returnValue.Add(di["立新水厂4#泵状态_SCADA"]);
+            returnValue.Add(di["立新水厂5#泵状态_SCADA"]);
+            return returnValue;
         }
 
         static bool 水泵未变化时水厂压力变化是否正常(double[] doubles,int 开关量)
