@@ -37,10 +37,9 @@ namespace Hydro.CommonBase
 
             isFitted = true;
 
-            List<double> xs = xData.ToList();
             // Max and Min throw on an empty sample list.
-            xMax = xs.Max();
-            xMin = xs.Min();
+            xMax = xData.Max();
+            xMin = xData.Min();
         }
         /// <summary>
         /// 预测x对应的y坐标
@@ -94,10 +93,9 @@ namespace Hydro.CommonBase
                 // count points, always at the same x values.
                 if (sameX.Count < 3) { continue; }
                 double[] range = ConfidenceRangeHelper.GetConfidenceRange(sameX);
-                var x1 = x;
                 if (double.IsNaN(range[0]) || double.IsNaN(range[1])) { continue; }
-                ll.Add(new PointF((float)x1, (float)range[0]));
-                ul.Add(new PointF((float)x1, (float)range[1]));
+                ll.Add(new PointF((float)x, (float)range[0]));
+                ul.Add(new PointF((float)x, (float)range[1]));
             }
 
             return new List<List<PointF>>() {ll,ul};
@@ -139,7 +137,6 @@ namespace Hydro.CommonBase
             // Sample standard deviation with divisor n - 1; with a single value this is 0/0, so
             // NaN comes back.
             double stdDev = Math.Sqrt(sumOfSquaredDifferences / (data.Count - 1));
-            double standardError = 0;
             var alpha = 1 - confidenceLevel/100;
             // For the default 95, alpha is 0.05 and the lookup gets 0.025, which lands exactly on
             // a table entry and interpolates to 1.96.

@@ -1016,7 +1016,7 @@ namespace Hydro.CommonBase
 
                 // A missing input value is returned as ErrNum, -9999999, instead of null.
                 if (logic is null) _v = ErrNum;
-                else _v = (double)(v.GetLogicValue() ?? ErrNum);
+                else _v = v.GetLogicValue() ?? ErrNum;
             }
 
             return _v;

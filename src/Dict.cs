@@ -257,7 +257,7 @@ namespace Hydro.CommonBase
 
         public override string ToString()
         {
-            return JsonConvert.SerializeObject(this); ;
+            return JsonConvert.SerializeObject(this);
         }
 
         /// <summary>

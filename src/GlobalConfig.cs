@@ -96,7 +96,7 @@ namespace Hydro.CommonBase
             get { if (Length_Ds == null) return null; else return string.Join(",", Length_Ds); }
             // Any non-integer entry throws, and the catch leaves the previous list unchanged.
             // Input "4,,4" therefore keeps the old value rather than storing part of it.
-            set { try { if (value == null) return; ; Length_Ds = value.Split(',').ToList().Select(n => int.Parse(n)).ToList(); } catch { } }
+            set { try { if (value == null) return; Length_Ds = value.Split(',').ToList().Select(n => int.Parse(n)).ToList(); } catch { } }
         }
 
         /// <summary>

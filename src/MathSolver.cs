@@ -37,9 +37,7 @@ namespace Hydro.CommonBase
         /// </summary> 
         public static List<double> Solve(double a, double b, double c, double d)
         {
-            double[] r = null;
-
-            r = new double[3];
+            double[] r = new double[3];
 
             // f and g are the coefficients of the depressed cubic after substituting x = t -
             // b/(3a); h is its discriminant.
@@ -104,7 +102,7 @@ namespace Hydro.CommonBase
             // Newton iteration starts at zero; where the derivative is zero the start moves on
             // by one instead of dividing by zero.
             double x0 = 0;
-            double accuracy = (double)0.0000001;
+            double accuracy = 0.0000001;
             double difference = 1;
             int iterations = 0;
 

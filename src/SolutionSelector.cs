@@ -18,7 +18,6 @@ namespace Hydro.CommonBase
         public static string url;
         public static DataTable GetBestSolutionDict(bool is界面, string ConfigString, int hostID, out int ValidNum,DateTime dateTime=new DateTime())
         {
-            List<Files> files = new List<Files>();
             List<string> cachedGJPDFiles = new List<string>();
             List<string> cachedGJPDInputFiles = new List<string>();
 
@@ -31,7 +30,6 @@ namespace Hydro.CommonBase
             }
 
             string SolutionPath = GlobalPath.resultPath;
-            string runPath = Directory.GetCurrentDirectory();
             string userPath = SolutionPath + "UserPath.ini";
             string configPath = null;
 
@@ -130,13 +128,12 @@ namespace Hydro.CommonBase
                 cachedGJPDInputFiles = inputFiles.ToList();
             }
 
-            string error = null;
             List<PointF3D> points = new List<PointF3D>();
 
             DataTable dt = new DataTable();
             dt.Columns.Add("时间", typeof(DateTime));
-            // The file-path columns exist only when input files were found. Later, at 255, they
-            // are moved to the end of the table.
+            // The file-path columns exist only when input files were found. Later they are moved
+            // to the end of the table.
             if (cachedGJPDInputFiles.Count != 0) { 
                 dt.Columns.Add("接口文件");
                 dt.Columns.Add("结果文件");
@@ -148,7 +145,6 @@ namespace Hydro.CommonBase
                 // The last file in the list is the reference. On the automatic path the list is
                 // sorted by name, so this is the latest time stamp.
                 string GJPDFirstFileName = cachedGJPDFiles[cachedGJPDFiles.Count - 1];
-                double[] doubles2 = new double[5];
                 string GJPDFirstFullName = new System.IO.FileInfo(GJPDFirstFileName).Name;
                 if (ParamBuffer.dict.ContainsKey(GJPDFirstFullName))
                 {
@@ -237,11 +233,9 @@ namespace Hydro.CommonBase
                     {
                         if (!dt.Columns.Contains(kvp.Key)) dt.Columns.Add(kvp.Key, typeof(double));
                     }
-                    FileInfo fileInfo = new FileInfo(file);
-                    string fullName = fileInfo.Name;
                     // 添加新行
                     DataRow newRow = dt.NewRow();
-                    DateTime time = getTimeByFileName(fullName);
+                    DateTime time = getTimeByFileName(fileFullName);
                     newRow["时间"] = time;
 
                     // 填充新行
@@ -489,14 +483,8 @@ namespace Hydro.CommonBase
         public static string getOrderTxt(DataView dv, int bestRowIndex)
         {
             if (bestRowIndex < 0) return null;
-            var rowView = dv[bestRowIndex];
             int count = dv.Count - 1;
             double value = (double)dv[bestRowIndex][3];
-            bool isNewPump = false;
-            if (value < -1000)
-            {
-                isNewPump = true;
-            }
             string openOrClose = value > 0 ? "开启" : "关闭";
             int value2 = (int)Math.Abs(value);
             // The change code has its hundreds digit pick the pump. For example, 700 gives value3
