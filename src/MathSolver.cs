@@ -45,8 +45,8 @@ namespace Hydro.CommonBase
             double g = (2 * (b * b * b) / (a * a * a) - (9 * b * c) / (a * a) + 27 * d / a) / 27;
             double h = (g * g / 4) + (f * f * f / 27);
 
-            // A positive h means one real root; slots 1 and 2 hold -1 as placeholders, so callers
-            // cannot tell them from a real root of -1.
+            // A positive h means one real root; slots 1 and 2 hold ErrNum (-1) as placeholders, so
+            // callers cannot tell them from a real root of -1.
             if (h > 0)
             {
                 double number1 = -(g / 2) + Math.Sqrt(h);
@@ -58,8 +58,8 @@ namespace Hydro.CommonBase
                 double r2 = Math.Sign(number2) * (Math.Pow(Math.Abs(number2), 1.0 / 3));
 
                 r[0] = r1 + r2 - b / (3 * a);
-                r[1] = -1;
-                r[2] = -1;
+                r[1] = ErrNum;
+                r[2] = ErrNum;
             }
             else if (f == 0 && g == 0 && h == 0)
             {
