@@ -74,8 +74,8 @@ namespace Hydro.CommonBase
                 for (int l = 1; l <= level; l++)
                 {
                     prefix += "\t";
-                    if ((ts[name]).Count < l + 1) (ts[name]).Add(new DateTime());
-                    if ((ts[name])[l] < (ts[name])[l - 1]) (ts[name])[l] = (ts[name])[l - 1];
+                    if (ts[name].Count < l + 1) ts[name].Add(new DateTime());
+                    if (ts[name][l] < ts[name][l - 1]) ts[name][l] = ts[name][l - 1];
 
                 }
                 var end = "";
@@ -86,11 +86,11 @@ namespace Hydro.CommonBase
                 // same level. So that number belongs to this call but is printed right after the
                 // previous entry's text. A new line with HH:mm:ss is inserted only when the second
                 // changes.
-                sbs[name].Append(string.Format("({0})\r\n{1}{2}{3}{4}\t{5}\t", (now - (ts[name])[level]).TotalMilliseconds, cn, end, prefix, now.ToString("fff"), txt));
+                sbs[name].Append(string.Format("({0})\r\n{1}{2}{3}{4}\t{5}\t", (now - ts[name][level]).TotalMilliseconds, cn, end, prefix, now.ToString("fff"), txt));
                 // lastTime is shared by all names, so the time header appears in whichever log
                 // writes first in a new second.
                 lastTime = tmpTime;
-                (ts[name])[level] = now;
+                ts[name][level] = now;
             }
         }
         /// <summary>

@@ -74,7 +74,7 @@ namespace Hydro.CommonBase
         public float ToFloat(int index, float defaultValue)
         {
             float d;
-            if ((this[index]) == null || !float.TryParse(this[index], out d))
+            if (this[index] == null || !float.TryParse(this[index], out d))
             {
                 d = defaultValue;
             }
@@ -83,7 +83,7 @@ namespace Hydro.CommonBase
         public int ToInt(int index, int defaultValue)
         {
             int d;
-            if ((this[index]) == null || !int.TryParse(this[index], out d))
+            if (this[index] == null || !int.TryParse(this[index], out d))
             {
                 d = defaultValue;
             }
@@ -92,7 +92,7 @@ namespace Hydro.CommonBase
         public string ToString(int index, string defaultValue)
         {
             string d = defaultValue;
-            if ((this[index]) != null)
+            if (this[index] != null)
             {
                 return this[index];
 
@@ -102,7 +102,7 @@ namespace Hydro.CommonBase
         public bool ToBool(int index, bool defaultValue)
         {
             bool d;
-            if ((this[index]) == null || !bool.TryParse(this[index], out d))
+            if (this[index] == null || !bool.TryParse(this[index], out d))
             {
                 d = defaultValue;
             }

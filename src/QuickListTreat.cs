@@ -26,7 +26,7 @@ namespace Hydro.CommonBase
             var indexB = 0;
             while (indexA < listA.Count && indexB < listB.Count)
             {
-                if ((listA[indexA]).Key == (listB[indexB]).Key)
+                if (listA[indexA].Key == listB[indexB].Key)
                 {
                     treat(listA[indexA], listB[indexB]);
                     indexA++; indexB++;
